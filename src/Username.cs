@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Username : MonoBehaviour
+{
+    public static bool isConnected;
+}
