@@ -19,6 +19,7 @@ public class MyNetworkManager : MonoBehaviour {
     public GameObject MiniMap;
     
 	private string MyId;
+	private string username;
 	private static string KEY_CURRENT_USER = "current_user";
     private static string KEY_CURRENT_COLOR = "current_color";
     
@@ -52,12 +53,18 @@ public class MyNetworkManager : MonoBehaviour {
 	void OnConnected(SocketIOEvent e) {
 		Debug.Log("Connected" + e.data);
 
-		// A reconnect sends "connected" again, so players left from the earlier session are
-		// destroyed before the dictionaries are replaced.
+		// A reconnect sends "connected" again, so players and bot targets left from the earlier
+		// session are destroyed, and the players taken off the leaderboard as on exit, before the
+		// dictionaries are replaced.
 		MyId = e.data["id"].str;
 		if (players != null) {
-			foreach(string id in players.Keys){
+			foreach(string id in new List<string>(players.Keys)){
 				Destroy(players[id]);
+				players.Remove(id);
+				scoreManager.UpdatePlayer(id, -1);
+			}
+			foreach(string id in botTargets.Keys){
+				Destroy(botTargets[id]);
 			}
 		}
 		players = new Dictionary<string, GameObject>();
@@ -78,8 +85,8 @@ public class MyNetworkManager : MonoBehaviour {
 
 		player.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().Id = MyId;
 		player.GetComponent<ArrowLauncher>().SetLaunchInterval(e.data["f"].n);
-		// sendUsername emits the name and destroys the "Username" object, so it can only succeed
-		// once per scene.
+		// sendUsername emits the name and destroys the "Username" object; a reconnect sends the name
+		// read the first time.
 		player.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().SetUsername(sendUsername());
 		player.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().SetScore((int) e.data["sc"].n);
         
@@ -259,14 +266,14 @@ public class MyNetworkManager : MonoBehaviour {
 
 	/// <summary>
 	/// Reads the typed name, reports it with the saved model and colour, and destroys the input
-	/// object. A second call would not find it.
+	/// object. A second call sends the name read by the first.
 	/// </summary>
 	string sendUsername(){
 		int modelIndex = PlayerPrefs.GetInt(KEY_CURRENT_USER, 0);
 		int colorIndex = PlayerPrefs.GetInt(KEY_CURRENT_COLOR, 0);
 
 		JSONObject data = new JSONObject();
-		string username = GameObject.Find("Username").GetComponent<Text>().text;
+		if (username == null) username = GameObject.Find("Username").GetComponent<Text>().text;
 		data.AddField("n",username);
 		data.AddField("m",modelIndex);
 		data.AddField("c",colorIndex);

@@ -71,6 +71,13 @@ public class GameTests
         Assert.Equal("1", manager.BonusContoller.bonusText.text);
         Assert.True(manager.MiniMap.GetComponent<MapCanvasController>().enabled);
         Assert.False(player.GetComponent<MapMarker>().isActive);
+
+        // A reconnect sends "connected" again: the name is sent again, and the earlier session's players and rows go.
+        GameObject other = NewPlayer();
+        Receive("connected", "{'id':'c','p':{'x':1,'y':2},'f':0.5,'sc':0,'b':1}");
+        Assert.Equal(2, socket.emitted.FindAll(e => e.name == "sendusername" && e.data["n"].str == "Alice").Count);
+        Assert.Null(GameObject.Find(other.name));
+        Assert.Equal("#1\tAlice\n", manager.scoreManager.leadersboard.text);
     }
 
     [Fact]
