@@ -74,7 +74,7 @@ public class GameTests
 
         // A reconnect sends "connected" again: the name is sent again, and the earlier session's players and rows go.
         GameObject other = NewPlayer();
-        Receive("connected", "{'id':'c','p':{'x':1,'y':2},'f':0.5,'sc':0,'b':1}");
+        Join();
         Assert.Equal(2, socket.emitted.FindAll(e => e.name == "sendusername" && e.data["n"].str == "Alice").Count);
         Assert.Null(GameObject.Find(other.name));
         Assert.Equal("#1\tAlice\n", manager.scoreManager.leadersboard.text);
