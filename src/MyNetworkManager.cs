@@ -80,7 +80,7 @@ public class MyNetworkManager : MonoBehaviour {
 
 		// GetPlayerPrefabs marks the prefab itself as local before it is cloned, so the clone
 		// inherits IsPlayer.
-		GameObject player = Instantiate(playerPrefabs, playerPos, Quaternion.Euler(rot)) as GameObject;
+		GameObject player = Instantiate(playerPrefabs, playerPos, Quaternion.Euler(rot));
 		SetPlayerTexture(player, modelIndex, colorIndex);
 
 		player.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().Id = MyId;
@@ -113,7 +113,7 @@ public class MyNetworkManager : MonoBehaviour {
 		Vector3 playerPos = new Vector3(e.data["p"]["x"].n, 0, e.data["p"]["y"].n);
 		Vector3 rot = Vector3.zero;
 		GameObject playerPrefabs = GetPlayerPrefabs((int)e.data["m"].n, false);
-		GameObject newPlayer = Instantiate(playerPrefabs, playerPos, Quaternion.Euler(rot)) as GameObject;
+		GameObject newPlayer = Instantiate(playerPrefabs, playerPos, Quaternion.Euler(rot));
 		SetPlayerTexture(newPlayer, (int)e.data["m"].n, (int) e.data["c"].n);
 		newPlayer.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().Id = playerId;
 		newPlayer.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().SetUsername(e.data["n"].str);
@@ -208,7 +208,7 @@ public class MyNetworkManager : MonoBehaviour {
 		Vector3 rot = Vector3.zero;
 		// "t" is 1-based: t = 1 picks BotTargetPrefabs[0].
 		GameObject target = BotTargetPrefabs[(int)e.data["t"].n - 1];
-		GameObject newEnemy = Instantiate(target, botPos, Quaternion.Euler(rot)) as GameObject;
+		GameObject newEnemy = Instantiate(target, botPos, Quaternion.Euler(rot));
 		// The indexer is used rather than Add, so a repeated id replaces the stored entry.
 		botTargets[botId] = newEnemy;
 		newEnemy.GetComponent<BotManager>().Id = botId;
