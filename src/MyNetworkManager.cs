@@ -76,11 +76,11 @@ public class MyNetworkManager : MonoBehaviour {
 		Vector3 rot = Vector3.zero;
 		int modelIndex = PlayerPrefs.GetInt(KEY_CURRENT_USER, 0);
 		int colorIndex = PlayerPrefs.GetInt(KEY_CURRENT_COLOR, 0);
-		GameObject playerPrefabs = GetPlayerPrefabs(modelIndex,true);
+		GameObject playerPrefab = GetPlayerPrefab(modelIndex,true);
 
-		// GetPlayerPrefabs marks the prefab itself as local before it is cloned, so the clone
+		// GetPlayerPrefab marks the prefab itself as local before it is cloned, so the clone
 		// inherits IsPlayer.
-		GameObject player = Instantiate(playerPrefabs, playerPos, Quaternion.Euler(rot));
+		GameObject player = Instantiate(playerPrefab, playerPos, Quaternion.Euler(rot));
 		SetPlayerTexture(player, modelIndex, colorIndex);
 
 		player.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().Id = MyId;
@@ -112,8 +112,8 @@ public class MyNetworkManager : MonoBehaviour {
 		string playerId = e.data["id"].str;
 		Vector3 playerPos = new Vector3(e.data["p"]["x"].n, 0, e.data["p"]["y"].n);
 		Vector3 rot = Vector3.zero;
-		GameObject playerPrefabs = GetPlayerPrefabs((int)e.data["m"].n, false);
-		GameObject newPlayer = Instantiate(playerPrefabs, playerPos, Quaternion.Euler(rot));
+		GameObject playerPrefab = GetPlayerPrefab((int)e.data["m"].n, false);
+		GameObject newPlayer = Instantiate(playerPrefab, playerPos, Quaternion.Euler(rot));
 		SetPlayerTexture(newPlayer, (int)e.data["m"].n, (int) e.data["c"].n);
 		newPlayer.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().Id = playerId;
 		newPlayer.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().SetUsername(e.data["n"].str);
@@ -289,18 +289,18 @@ public class MyNetworkManager : MonoBehaviour {
 	/// Returns the shared prefab, not a copy. The IsPlayer flags written here carry into every
 	/// later Instantiate until they are set again.
 	/// </summary>
-	GameObject GetPlayerPrefabs(int modelIndex, bool isPlayer) {
+	GameObject GetPlayerPrefab(int modelIndex, bool isPlayer) {
 		
-		GameObject playerPrefabs = null;
+		GameObject playerPrefab = null;
 		for (int i = 0; i < PlayerPrefabs.Length; i++) {
 			if (i == modelIndex) {
-				playerPrefabs = PlayerPrefabs[i];
+				playerPrefab = PlayerPrefabs[i];
 				break;
 			}
 		}
-		playerPrefabs.GetComponent<ArrowLauncher>().IsPlayer = isPlayer;
-		playerPrefabs.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().IsPlayer = isPlayer;
-		return playerPrefabs;
+		playerPrefab.GetComponent<ArrowLauncher>().IsPlayer = isPlayer;
+		playerPrefab.GetComponent<UnityStandardAssets.Characters.ThirdPerson.ThirdPersonUserControl>().IsPlayer = isPlayer;
+		return playerPrefab;
 	}
 	/// <summary>
 	/// Model 0 keeps its textured renderer on child 0 and model 1 on child 6. Other models keep
