@@ -9,7 +9,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
     public class ThirdPersonCharacter : MonoBehaviour
     {
 
-        static int atakState = Animator.StringToHash("Attack");
+        static int attackState = Animator.StringToHash("Attack");
 
         private const float k_Half = 0.5f;
 
@@ -33,7 +33,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
         Vector3 m_CapsuleCenter;
         CapsuleCollider m_Capsule;
         bool m_Crouching;
-        bool isAttacked = false;
+        bool isAttacking = false;
         private AnimatorStateInfo currentBaseState;
 
 
@@ -51,7 +51,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
         }
 
         public void Attach() {
-            isAttacked = true;
+            isAttacking = true;
             m_Animator.SetTrigger("Attack");
         }
 
@@ -68,14 +68,14 @@ namespace UnityStandardAssets.Characters.ThirdPerson
         {
 
             currentBaseState = m_Animator.GetCurrentAnimatorStateInfo(0);
-            if (currentBaseState.shortNameHash == atakState)
+            if (currentBaseState.shortNameHash == attackState)
             {
-                isAttacked = false;
+                isAttacking = false;
 
                 return;
             }
 
-            if (isAttacked) {
+            if (isAttacking) {
                 return;
             }
 
